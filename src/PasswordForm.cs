@@ -260,6 +260,7 @@ namespace Business.Document
         //增加可视化保存方法==保存按钮更改口令或者回车就调用
 		private void Ok()
 		{
+			ds.Clear();
 			ds.Merge(da.DataSetDirectLoad(Business.Sys.User.HostName,				
 				Business.Sys.User.DataBaseName,
 				"Users", "Select top 1 * from Users where UserID = '" + Convert.ToString((object)Business.Sys.User.Id).Replace("'", "''") + "'"));

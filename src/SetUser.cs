@@ -379,10 +379,10 @@ namespace Business.Document
 				case 3:
 					this.Add();
 					break;
-				case 6:
+				case 7:
 					treeView.ExpandAll();
 					break;
-				case 7:
+				case 8:
 					// Refresh only repaints; it does not reload anything from the database.
 					treeView.Refresh();
 					treeView.ExpandAll();

@@ -11,6 +11,8 @@ using Business.Sys;
 using System.Data.Sql;
 using XmlForm.Sys;
 using System.Security.Principal;
+using User = Business.Sys.User;
+using DataAccess = XmlForm.DataAccessProxy.DataAccess;
 
 namespace Business.Document
 {
@@ -378,10 +380,10 @@ namespace Business.Document
                 case 3:
                     Add();
                     break;
-                case 6:
+                case 7:
                     treeView.ExpandAll();
                     break;
-                case 7:
+                case 8:
                     treeView.Refresh();
                     treeView.ExpandAll();                   
                     break;
