@@ -85,9 +85,9 @@ namespace Business.Tests
 			Db.Start();
 			Db.Operator("Business", "01", "", false);
 			Assert.True(Ui.Run(() => new Init().Relogin(), Ui.Fill("btnOK", "tbCode", "01")));
-			Ui.Run(() => { new Init().ChangeDatabase(); return 0; }, Ui.Box("无此读权限"));
+			Ui.Run(() => new Init().ChangeDatabase(), Ui.Box("无此读权限"));
 			Assert.True(Ui.Run(() => new Init().Relogin(), Ui.Fill("btnOK", "tbCode", "Administrator")));
-			Ui.Run(() => { new Init().ChangeDatabase(); return 0; }, Ui.Box("无账套选"));
+			Ui.Run(() => new Init().ChangeDatabase(), Ui.Box("无账套选"));
 		}
 
 		[Fact]
@@ -96,9 +96,9 @@ namespace Business.Tests
 			Db.Account("Business");
 			Db.Account("Business2");
 			Assert.True(Ui.Run(() => new Init().LocalLogin(), Choose(0), Ui.Fill("btnOK", "tbCode", "Administrator")));
-			Ui.Run(() => { new Init().ChangeDatabase(); return 0; }, Ui.Fill("btnOK", "tbCode", "Administrator"));
+			Ui.Run(() => new Init().ChangeDatabase(), Ui.Fill("btnOK", "tbCode", "Administrator"));
 			Assert.Equal("Business2", User.DataBaseName);
-			Ui.Run(() => { new Init().ChangeDatabase(); return 0; }, Ui.Fill("btnCancel"));
+			Ui.Run(() => new Init().ChangeDatabase(), Ui.Fill("btnCancel"));
 			Assert.Equal("Business2", User.DataBaseName);
 			Assert.Equal("Business2", new XmlForm.DataAccessProxy.DataAccess().GetFieldValue(User.HostName, "select database()"));
 		}

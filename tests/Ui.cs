@@ -11,6 +11,11 @@ namespace Business.Tests
 	// every open form so that the call returns, and the test fails.
 	static class Ui
 	{
+		public static void Run(Action body, params Action<Form>[] steps)
+		{
+			Run(() => { body(); return 0; }, steps);
+		}
+
 		public static T Run<T>(Func<T> body, params Action<Form>[] steps)
 		{
 			T result;

@@ -13,6 +13,11 @@ namespace Business.Controls
 		#region 属性
 
 		/// <summary>
+		/// 最后选中的类代码：对话框关闭后 Mono 不再保留所选结点
+		/// </summary>
+		private string selectedCode;
+
+		/// <summary>
 		/// 数据源
 		/// </summary>
 		public System.Data.DataSet DataSource { get; set; }
@@ -89,8 +94,7 @@ namespace Business.Controls
 		/// </summary>
 		public string GetClassCode()
 		{
-			if (this.SelectedNode == null) return null;
-			return (string)this.SelectedNode.Tag;
+			return selectedCode;
 		}
 
 		/// <summary>
@@ -165,12 +169,19 @@ namespace Business.Controls
 			foreach (DataRow row in rows)
 				row.Delete();
 
+			selectedCode = null;
 			node.Remove();
 		}
 
 		#endregion
 
 		#region 重载
+
+		protected override void OnAfterSelect(TreeViewEventArgs e)
+		{
+			selectedCode = (string)e.Node.Tag;
+			base.OnAfterSelect(e);
+		}
 
 		/// <summary>
 		/// 编辑完成，类名写回数据表
