@@ -217,7 +217,7 @@ namespace Business.Document
 					"select UserID, Code, Name, Password, IsSys from Users where Code = @p0",
 					tbCode.Text.Trim());
 
-				if (ds == null || ds.Tables["Users"] == null || ds.Tables["Users"].Rows.Count == 0)
+				if (ds.Tables["Users"].Rows.Count == 0)
 				{
 					MessageBox.Show("操作员不存在，请重新输入", "提示",
 						MessageBoxButtons.OK, MessageBoxIcon.Information);
@@ -226,7 +226,7 @@ namespace Business.Document
 
 				DataRow row = ds.Tables["Users"].Rows[0];
 				//口令为NULL时视为空口令
-				string password = row["Password"] == DBNull.Value ? "" : row["Password"].ToString();
+				string password = row["Password"].ToString();
 				if (tbPassword.Text != password)
 				{
 					MessageBox.Show("口令不正确，请重新输入", "提示",
@@ -235,8 +235,8 @@ namespace Business.Document
 				}
 
 				Business.Sys.User.Id = row["UserID"].ToString();
-				Business.Sys.User.Code = row["Code"] == DBNull.Value ? "" : row["Code"].ToString();
-				Business.Sys.User.Name = row["Name"] == DBNull.Value ? "" : row["Name"].ToString();
+				Business.Sys.User.Code = row["Code"].ToString();
+				Business.Sys.User.Name = row["Name"].ToString();
 				Business.Sys.User.IsSys = row["IsSys"] == DBNull.Value ? false : Convert.ToBoolean(row["IsSys"]);
 				Business.Sys.User.DataBaseName = DatabaseName;
 
