@@ -656,6 +656,7 @@ namespace Business.Document
 		{
             PasswordForm PasswordForm = new PasswordForm();
             PasswordForm.ShowDialog();
+            PasswordForm.Dispose();
 		}
 		/// <summary>
 		/// Administrator在登录前首先要进入账套并查看合法性

@@ -181,11 +181,13 @@ namespace Business.Tests
 		public void ThePasswordChangesOnlyWithTheOldOneAndTwoEqualNewOnes()
 		{
 			Action change = () => new Init().ChangePassword();
+			Form shown = null;
 			Ui.Run(() => change(),
-				Ui.Fill("btnOK", "txbOldPassword", "x", "txbNewPassword", "1", "txbConfirmNewPassWord", "1"), Ui.Box("旧口令不正确"),
+				f => { shown = f; Ui.Fill("btnOK", "txbOldPassword", "x", "txbNewPassword", "1", "txbConfirmNewPassWord", "1")(f); }, Ui.Box("旧口令不正确"),
 				Ui.Fill("btnOK", "txbOldPassword", "", "txbConfirmNewPassWord", "2"), Ui.Box("新口令不正确"),
 				Ui.Fill("btnOK", "txbConfirmNewPassWord", "1"), Ui.Box("您真的要修改密码吗", "Yes"));
 			Assert.Equal("1", Db.Value("Business", "select Password from Users where Code = 'Administrator'"));
+			Assert.True(shown.IsDisposed);
 			Db.Operator("Business", "01", "", true);
 			Assert.True(Ui.Run(() => new Init().Relogin(), Ui.Fill("btnOK", "tbCode", "01")));
 			Ui.Run(() => change(), Ui.Fill("btnOK", "txbNewPassword", "7", "txbConfirmNewPassWord", "7"), Ui.Box("您真的要修改密码吗", "Yes"));

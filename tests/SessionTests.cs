@@ -36,6 +36,7 @@ namespace Business.Tests
 			Assert.True(init.SetInit("Business", false));
 			Assert.False(init.StartLoad("Missing.txt"));
 			Assert.True(init.StartLoad("Start.test.txt"));
+			Assert.False(init.StartLoad("Start.test.txt"));
 			Assert.Equal(1L, Db.Value("Business", "select count(*) from Filiale"));
 		}
 	}

@@ -45,22 +45,21 @@ namespace XmlForm.Sys
 {
 	public class Init
 	{
-		// Runs each non-blank line of the file as one statement on the database of this computer's session.
+		// Runs each non-blank line of the file as one statement on the database of this computer's session. It
+		// returns false when the file can't be read or the server refuses a statement.
 		public bool Load(string FileName)
 		{
-			string[] lines;
 			try
 			{
-				lines = File.ReadAllLines(FileName);
+				global::XmlForm.DataAccessProxy.DataAccess da = new global::XmlForm.DataAccessProxy.DataAccess();
+				foreach (string line in File.ReadAllLines(FileName))
+					if (line.Trim() != "")
+						da.ExecuteSQL(Environment.MachineName, line);
 			}
 			catch
 			{
 				return false;
 			}
-			global::XmlForm.DataAccessProxy.DataAccess da = new global::XmlForm.DataAccessProxy.DataAccess();
-			foreach (string line in lines)
-				if (line.Trim() != "")
-					da.ExecuteSQL(Environment.MachineName, line);
 			return true;
 		}
 	}
