@@ -565,8 +565,6 @@ namespace Business.Document
 
 			// Reached on cancel or any failure. The previous user and database state come back.
 			Restore();
-			if (NewDatabaseName == null || NewDatabaseName == "")
-				return;
 
 			try
 			{
@@ -582,7 +580,7 @@ namespace Business.Document
 
 				//加载控件配置信息
 				Config Config = new Config();
-				Config.ReadFuncDef(NewDatabaseName);
+				Config.ReadFuncDef(Business.Sys.User.DataBaseName);
 			}
 			catch (Exception err)
 			{
@@ -926,6 +924,7 @@ namespace Business.Document
                 ret=DownloadToXML("Depart", "Depart.xsd", "Depart.xml", "select * from Depart where Class != '%'");
                 if(ret<0)return false;  
                 ret=DownloadToXML("Employee", "Employee.xsd", "Employee.xml", "select * from Employee where EmployeeID != '%'");
+                if(ret<0)return false;
                 ret=DownloadToXML("ProductColor", "ProductColor.xsd", "ProductColor.xml", "Select * from ProductColor");
                 if(ret<0)return false;
             }

@@ -339,6 +339,11 @@ namespace Business.Document
                         }
                         #endregion
                     }
+                    else
+                    {
+                        ds.RejectChanges();
+                        return;
+                    }
 
 					DialogResult = DialogResult.OK;
 

@@ -136,13 +136,10 @@ namespace Business.Document
 			catch (System.Exception ex)
 			{
 
-				if (ex.Message != "未将对象引用设置到对象的实例。")
-					MessageBox.Show(ex.Message,
-						"警告",
-						MessageBoxButtons.OK,
-						MessageBoxIcon.Warning);
-				else
-					DialogResult = DialogResult.OK;
+				MessageBox.Show(ex.Message,
+					"警告",
+					MessageBoxButtons.OK,
+					MessageBoxIcon.Warning);
 
 				return;
 			}
@@ -207,7 +204,7 @@ namespace Business.Document
 		/// </summary>
 		private void btnExit_Click(object sender, System.EventArgs e)
 		{
-			dsClass.Tables[datatreeView.TableName].RejectChanges();
+			dsClass.RejectChanges();
 			this.DialogResult = DialogResult.Cancel;
 		}
 
@@ -284,15 +281,11 @@ namespace Business.Document
 				}
 				catch (System.Exception ex)
 				{
-					if (ex.Message != "未将对象引用设置到对象的实例。")
-					{
-						MessageBox.Show(ex.Message,
-							"警告",
-							MessageBoxButtons.OK,
-							MessageBoxIcon.Warning);
-						return false;
-					}
-					return true;
+					MessageBox.Show(ex.Message,
+						"警告",
+						MessageBoxButtons.OK,
+						MessageBoxIcon.Warning);
+					return false;
 				}
 				finally
 				{

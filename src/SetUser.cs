@@ -396,11 +396,16 @@ namespace Business.Document
 			{
 				DataView uv = new DataView(ds.Tables["UserPermission"]);
 				uv.RowFilter = "UserID = '" + UserID.ToString() + "'";
-				int UserInUserPermissionCount = uv.Count;
+				uv.Sort = "FunctionID";
 				DataView gv = new DataView(ds.Tables["GroupPermission"]);
 				gv.RowFilter = "GroupID = '" + GroupID.ToString() + "'";
+				gv.Sort = "FunctionID";
 				bool Show, Edit, Del, Acc, Audit;
 				int FunctionID;
+				// The user's rows for functions that the group lacks are deleted.
+				for(int j = uv.Count - 1; j >= 0; j --)
+					if (gv.Find(uv[j]["FunctionID"]) < 0)
+						uv[j].Delete();
 				for(int i = 0; i < gv.Count; i ++)
 				{
 					Show	 = Convert.ToBoolean(gv[i]["Show"]);
@@ -409,18 +414,18 @@ namespace Business.Document
 					Acc		 = Convert.ToBoolean(gv[i]["Acc"]);
 					Audit	 = Convert.ToBoolean(gv[i]["Audit"]);
 					FunctionID = Convert.ToInt32(gv[i]["FunctionID"]);
-					// The branch depends on the two totals, not on each row. Existing permission
-					// rows are overwritten by their position in the filtered view, not matched by
-					// FunctionID.
-					if (gv.Count <= UserInUserPermissionCount)
+					// The user's row for the function is matched by FunctionID; a function the
+					// user has no row for gets a new one.
+					int j = uv.Find(FunctionID);
+					if (j >= 0)
 					{
-						uv[i]["UserID"]		 = UserID;
-						uv[i]["FunctionID"]  = FunctionID;
-						uv[i]["Show"]        = Show;
-						uv[i]["Edit"]        = Edit;
-						uv[i]["Del"]         = Del;
-						uv[i]["Acc"]         = Acc;
-						uv[i]["Audit"]       = Audit;
+						uv[j]["UserID"]		 = UserID;
+						uv[j]["FunctionID"]  = FunctionID;
+						uv[j]["Show"]        = Show;
+						uv[j]["Edit"]        = Edit;
+						uv[j]["Del"]         = Del;
+						uv[j]["Acc"]         = Acc;
+						uv[j]["Audit"]       = Audit;
 
 					}
 					else

@@ -401,6 +401,7 @@ namespace Business.Document
             // showing to tell an add from a rename.
             IsAdd = true;
             me.ShowDialog();  
+            me.Dispose();
         }
 
 
@@ -435,12 +436,6 @@ namespace Business.Document
                     dtGroupPermission.Rows.Add(dr);
                 }                
             }
-            //更名
-            else
-            {
-                // The node is renamed before the save is attempted.
-                treeView.SelectedNode.Text = Name;
-            }
 
             // Nothing is saved when there are no pending changes. In that case no node is added
             // for a new group.
@@ -452,8 +447,8 @@ namespace Business.Document
                     da.DataSetDirectSave(User.HostName, User.DataBaseName,
                         ds.GetChanges(), "UserGroup");                                            
                     ds.AcceptChanges();
-                    // The node is added only after the save succeeds, so a failed add leaves no
-                    // node.
+                    // The node is added or renamed only after the save succeeds, so a failed
+                    // save leaves the tree as it was.
                     if (IsAdd)
                     {
                         TreeNode node = new TreeNode();
@@ -463,6 +458,9 @@ namespace Business.Document
                         node.ImageIndex = 1;
                         treeView.Nodes[0].Nodes.Add(node);
                     }                    
+                    //更名
+                    else
+                        treeView.SelectedNode.Text = Name;
                 }
                 catch (Exception ex)
                 {

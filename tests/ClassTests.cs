@@ -97,6 +97,26 @@ namespace Business.Tests
 				f => Press(f, null, "btnExit"));
 			Assert.Equal(1L, Db.Value("Business", "select count(*) from ProductClass"));
 		}
+
+		[Fact]
+		public void ALoadOrSaveTheServerRefusesIsShownAndNotTakenForDone()
+		{
+			const string refused = "未将对象引用设置到对象的实例。";
+			Db.Local.ExecSQL("Business", "create function Refuse() returns varchar(20) begin signal sqlstate '45000' set message_text = '" + refused + "'; return ''; end");
+			Db.Local.ExecSQL("Business", "create view RefusedClass as select Refuse() as Class, '' as Name");
+			Assert.Equal("0", Ui.Run(() => new SelectClass("RefusedClass", "Product", "Class", "商品类", "Name", "商品类").GetSelectedClassCode(),
+				Ui.Box(refused), f => Ui.Get<Button>(f, "btnExit").PerformClick()));
+			Db.Local.ExecSQL("Business", "create trigger RefuseClass before insert on ProductClass for each row set new.Class = Refuse()");
+			Assert.Equal("0", Pick(f =>
+				{
+					Press(f, null, "btnNew");
+					Type(f, "文具");
+					Ui.Get<Button>(f, "btnOK").PerformClick();
+				},
+				Ui.Box(refused),
+				f => Press(f, null, "btnExit")));
+			Assert.Equal(2L, Db.Value("Business", "select count(*) from ProductClass"));
+		}
 	
 		[Fact]
 		public void ASaveInARedirectedSessionWritesTheXml()

@@ -98,8 +98,12 @@ namespace Business.Tests
 			Assert.True(Ui.Run(() => new Init().LocalLogin(), Choose(0), Ui.Fill("btnOK", "tbCode", "Administrator")));
 			Ui.Run(() => new Init().ChangeDatabase(), Ui.Fill("btnOK", "tbCode", "Administrator"));
 			Assert.Equal("Business2", User.DataBaseName);
+			Db.Local.ExecSQL("Business", "insert into Func values (2, 'Other', 1)");
 			Ui.Run(() => new Init().ChangeDatabase(), Ui.Fill("btnCancel"));
 			Assert.Equal("Business2", User.DataBaseName);
+			Assert.Equal(1, XmlForm.XForm.Config.Functions.Rows.Count);
+			Db.Account("Business3");
+			Ui.Run(() => new Init().ChangeDatabase(), f => { Assert.IsType<SelectedDataBaseName>(f); Ui.Fill("btnCancel")(f); });
 			Assert.Equal("Business2", new XmlForm.DataAccessProxy.DataAccess().GetFieldValue(User.HostName, "select database()"));
 		}
 

@@ -12,11 +12,13 @@ namespace Business.Tests
 			Db.Start();
 		}
 
-		static string Group(string caption)
+		// A group with the Read right on functions 1 to functions.
+		static string Group(string caption, int functions = 1)
 		{
 			string id = Guid.NewGuid().ToString();
 			Db.Local.ExecSQL("Business", "insert into UserGroup (GroupID, Name, Caption, IsSys) values (@p0, @p1, @p1, 0)", id, caption);
-			Db.Local.ExecSQL("Business", "insert into GroupPermission (GroupPermissionID, GroupID, FunctionID, `Show`, Edit, Del, Acc, Audit) values (@p0, @p1, 1, 1, 0, 0, 0, 0)", Guid.NewGuid().ToString(), id);
+			for (int i = 1; i <= functions; i++)
+				Db.Local.ExecSQL("Business", "insert into GroupPermission (GroupPermissionID, GroupID, FunctionID, `Show`, Edit, Del, Acc, Audit) values (@p0, @p1, @p2, 1, 0, 0, 0, 0)", Guid.NewGuid().ToString(), id, i);
 			return id;
 		}
 
@@ -46,7 +48,7 @@ namespace Business.Tests
 		[Fact]
 		public void OperatorsAreAddedEditedAndDeleted()
 		{
-			string sales = Group("销售"), stock = Group("仓库");
+			string sales = Group("销售"), stock = Group("仓库", 2);
 			Ui.Run(() => SetUser.UserSet(),
 				f => { Assert.Empty(Tree(f).Nodes[0].Nodes); Ui.Tool(f, 3); },
 				Operator("01", "", sales),
@@ -61,6 +63,13 @@ namespace Business.Tests
 				f =>
 				{
 					Assert.Equal(stock, Db.Value("Business", "select GroupID from Users where Code = '02' and Name = '王五'").ToString());
+					Assert.Equal(2L, Db.Value("Business", "select count(*) from UserPermission"));
+					Select("(02)王五", 4)(f);
+				},
+				Operator("02", "王五", sales),
+				f =>
+				{
+					Assert.Equal(1L, Db.Value("Business", "select count(*) from UserPermission"));
 					Select("(02)王五", 5)(f);
 				},
 				Ui.Box("您真的要删除用户", "Yes"),
@@ -185,7 +194,8 @@ namespace Business.Tests
 			Ui.Run(() => change(),
 				f => { shown = f; Ui.Fill("btnOK", "txbOldPassword", "x", "txbNewPassword", "1", "txbConfirmNewPassWord", "1")(f); }, Ui.Box("旧口令不正确"),
 				Ui.Fill("btnOK", "txbOldPassword", "", "txbConfirmNewPassWord", "2"), Ui.Box("新口令不正确"),
-				Ui.Fill("btnOK", "txbConfirmNewPassWord", "1"), Ui.Box("您真的要修改密码吗", "Yes"));
+				Ui.Fill("btnOK", "txbConfirmNewPassWord", "1"), Ui.Box("您真的要修改密码吗", "No"),
+				Ui.Fill("btnOK"), Ui.Box("您真的要修改密码吗", "Yes"));
 			Assert.Equal("1", Db.Value("Business", "select Password from Users where Code = 'Administrator'"));
 			Assert.True(shown.IsDisposed);
 			Db.Operator("Business", "01", "", true);
