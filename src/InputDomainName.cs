@@ -57,9 +57,9 @@ namespace Business.Document
 		{
 			// Backspace passes through and Enter submits. Any other key that is not a letter or
 			// digit is swallowed. Pasted text is not filtered here, and Ok checks the length.
-			if (e.KeyChar == 0x08/*退格键*/)
+			if (e.KeyChar == (char)Keys.Back)
 				return;
-			if (e.KeyChar == 0x0d/*回车键*/)
+			if (e.KeyChar == (char)Keys.Enter)
 			{
 				Ok();
 				return;

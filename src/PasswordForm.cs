@@ -373,7 +373,7 @@ namespace Business.Document
 
         private void txbConfirmNewPassWord_KeyPress(object sender, System.Windows.Forms.KeyPressEventArgs e)
         {
-            if (e.KeyChar == 13)
+            if (e.KeyChar == (char)Keys.Enter)
             {
                 Ok();
             }

@@ -186,7 +186,7 @@ namespace Business.Document
         //回车确认，调用Ok方法
         private void tbPassword_KeyPress(object sender, System.Windows.Forms.KeyPressEventArgs e)
         {
-            if (e.KeyChar == 13)
+            if (e.KeyChar == (char)Keys.Enter)
             {
                 Ok();
             }
