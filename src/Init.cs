@@ -668,7 +668,6 @@ namespace Business.Document
             // any database or network error.
             System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.WaitCursor;
 
-            DataSet Result = new DataSet();
             try
             {
                 XmlForm.DataAccessProxy.DataAccess DataAccess = new XmlForm.DataAccessProxy.DataAccess(url);
@@ -736,7 +735,6 @@ namespace Business.Document
             // false.
             try
             {
-                DataSet Result = new DataSet();
                 XmlForm.DataAccessProxy.DataAccess DataAccess = new XmlForm.DataAccessProxy.DataAccess();
 
                 object iResult = DataAccess.GetDBFieldValue(DatabaseName, "select top 1 GroupID from UserGroup  Where Name = 'System'");

@@ -64,7 +64,6 @@ namespace Business.Document
 				Ok();
 				return;
 			}
-			TextBox Alpha = (TextBox)sender;
 			if (!Char.IsLetterOrDigit(e.KeyChar))
 				e.Handled = true;
 			
@@ -89,12 +88,12 @@ namespace Business.Document
 				// OpenOrCreate creates an empty Version.txt when it is missing, and then Standard
 				// and 1.0 are used.
 				System.IO.StreamReader sr = new System.IO.StreamReader(new System.IO.FileStream("Version.txt", System.IO.FileMode.OpenOrCreate));
-                object panel = sr.ReadLine();
+                string line = sr.ReadLine();
 				sr.Close();
 
 				string VersionName = "";
 				string Version = "";
-				if (panel == null)
+				if (line == null)
 				{
 					VersionName = "Standard";
 					Version = "1.0";
@@ -103,7 +102,7 @@ namespace Business.Document
 				{
 					// The first line is read as name,version. Without a comma the version defaults
 					// to 1.0.
-					string[] arr = panel.ToString().Split(new char[]{','});
+					string[] arr = line.Split(new char[]{','});
 					if (arr.Length > 1)
 					{
 						VersionName = arr[0].Trim();

@@ -263,7 +263,7 @@ namespace Business.Document
 			ds.Clear();
 			ds.Merge(da.DataSetDirectLoad(Business.Sys.User.HostName,				
 				Business.Sys.User.DataBaseName,
-				"Users", "Select top 1 * from Users where UserID = '" + Convert.ToString((object)Business.Sys.User.Id).Replace("'", "''") + "'"));
+				"Users", "Select top 1 * from Users where UserID = '" + Convert.ToString(Business.Sys.User.Id).Replace("'", "''") + "'"));
 
 			//构造旧口令验证字符窜
 			string password="";

@@ -253,7 +253,7 @@ namespace Business.Document
 				for(int i = 0; i < UserView.Count; i++)
 				{
 					string Name = "(" + UserView[i]["Code"].ToString() + ")" + UserView[i]["Name"].ToString();
-					TreeNode Node = new TreeNode(); ;
+					TreeNode Node = new TreeNode();
 					Node.SelectedImageIndex = 1;
 					Node.ImageIndex = 1;
 					Node.Tag = UserView[i]["UserID"];

@@ -308,7 +308,7 @@ namespace Business.Document
             if (treeView.SelectedNode != treeView.Nodes[0])
             {                
                 string GroupName = treeView.SelectedNode.Text;
-                string GroupID = treeView.SelectedNode.Tag.ToString(); ;                
+                string GroupID = treeView.SelectedNode.Tag.ToString();                
                 DataView dvInUse = new DataView(ds.Tables["Users"]);
                 // The check uses the Users rows loaded when the form opened. Users assigned
                 // elsewhere since then are not seen.
