@@ -305,7 +305,7 @@ namespace Business.Document
 
 			TableName = TableName.Trim();
 
-			string xslFile = TableName + ".xsd";
+			string xsdFile = TableName + ".xsd";
 			string xmlFile = TableName + ".xml";
 
 			if (!dsClass.Tables.Contains(TableName))
@@ -314,7 +314,7 @@ namespace Business.Document
 			try
 			{
 				System.Data.DataSet ds = new DataSet();
-				ds.ReadXmlSchema(xslFile);
+				ds.ReadXmlSchema(xsdFile);
 
 				if (!dsClass.Tables.Contains(TableName)) return;
 

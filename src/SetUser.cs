@@ -327,8 +327,8 @@ namespace Business.Document
 						// doubled to keep the code inside the SQL literal.
 						string sqlStr = "select Count(*) from PosLog Where IsSum = 0 And UserCode = '" + UserRow["Code"].ToString().Replace("'", "''") + "'";
 						object obj = da.GetDBFieldValue(User.DataBaseName,sqlStr);
-						int mberOrderCount = Convert.ToInt32(obj);
-						if(mberOrderCount>0)
+						int posLogCount = Convert.ToInt32(obj);
+						if(posLogCount>0)
 						{
 							MessageBox.Show(Name + "在前台收款没做交接班,不能删除", "提示", MessageBoxButtons.OK, MessageBoxIcon.Information);
 							return;

@@ -183,13 +183,13 @@ namespace Business.Document
             this.Name = "SetUserGroup";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = "操作员组设置";
-            this.Load += new System.EventHandler(this.SetUser_Load);
+            this.Load += new System.EventHandler(this.SetUserGroup_Load);
             this.ResumeLayout(false);
 
         }
         #endregion
 
-        private void SetUser_Load(object sender, EventArgs e)
+        private void SetUserGroup_Load(object sender, EventArgs e)
         {            
             try
             {
@@ -258,14 +258,14 @@ namespace Business.Document
                 DataTable dtUserGroup = ds.Tables["UserGroup"];
                 for (int i = 0; i < dtUserGroup.Rows.Count; i++)
                 {
-                    string UserName = dtUserGroup.Rows[i]["Caption"].ToString();
+                    string GroupName = dtUserGroup.Rows[i]["Caption"].ToString();
                     TreeNode node = new TreeNode();
                     node.SelectedImageIndex = 1;
                     node.ImageIndex = 1;
                     // Tag holds the GroupID value as loaded. edit and delete cast it to Guid, so
                     // the column must come back as a Guid.
                     node.Tag = dtUserGroup.Rows[i]["GroupID"];
-                    node.Text = UserName;
+                    node.Text = GroupName;
                     treeView.Nodes[0].Nodes.Add(node);
                 }
                 treeView.Nodes[0].Expand();
